@@ -21,9 +21,8 @@ public class GUI_ScoreEntry : MonoBehaviour {
 
 	public void setFlag(string countryCode){
 		
-		// The lookup uses the code as given, but the sprite name is set in lower case, so a match
-		// depends on how the atlas names are cased.
-		if (sprFlag.atlas.GetListOfSprites().Contains(countryCode)){
+		// The atlas names its flags in lower case, so the code is looked up and set in lower case.
+		if (sprFlag.atlas.GetListOfSprites().Contains(countryCode.ToLower())){
 			sprFlag.spriteName = countryCode.ToLower();
 		}else{
 			sprFlag.spriteName = "unknown";

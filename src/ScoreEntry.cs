@@ -1,0 +1,7 @@
+public class ScoreEntry {
+	public int position;
+	public string name;
+	public int score;
+	public string country;
+	public bool isYou;
+}
