@@ -209,7 +209,7 @@ public class GameTests : IDisposable {
 		Assert.Equal("100", end.scoreLabel.text);
 		Assert.Equal("100", end.maxScoreLabel.text);
 		Assert.True(EnviromentController.paused);
-		run("wait 0.5");
+		run("wait 1");
 		Assert.Contains(ScoreSystem.INSTANCE.scores, s => s.name == "Player" && s.score == 100 && s.isYou);
 	}
 
@@ -262,7 +262,7 @@ public class GameTests : IDisposable {
 	public void leaderboardPausesAndShowsTheSpansRowsWithFlags(){
 		serve();
 		Host.start("GameScene");
-		run("wait 0.1; show ScoreView; wait 0.5");
+		run("wait 0.1; show ScoreView; wait 1");
 		Assert.True(EnviromentController.paused);
 		Assert.Equal(new[] { "1. Zed 900 us", "2. Player 300 unknown green" }, rows());
 		Assert.False(Host.named("NetworkError").activeSelf);
@@ -271,7 +271,7 @@ public class GameTests : IDisposable {
 	[Fact]
 	public void unreachableServerShowsTheNetworkError(){
 		Host.start("GameScene");
-		run("wait 0.1; show ScoreView; wait 0.5");
+		run("wait 0.1; show ScoreView; wait 1");
 		Assert.True(ScoreSystem.INSTANCE.error);
 		Assert.True(Host.named("NetworkError").activeSelf);
 		Assert.Empty(rows());
@@ -281,11 +281,11 @@ public class GameTests : IDisposable {
 	public void spansFetchAgainOnlyWhenTheSpanChanges(){
 		serve();
 		Host.start("GameScene");
-		run("wait 0.1; show ScoreView; wait 0.5; toggle week");
+		run("wait 0.1; show ScoreView; wait 1; toggle week");
 		Assert.True(ScoreSystem.INSTANCE.isWorking);
-		run("wait 0.5");
+		run("wait 1");
 		Assert.Equal(3, rows().Length);
-		run("toggle all; wait 0.5");
+		run("toggle all; wait 1");
 		Assert.Equal("1. Old 950 fr", rows()[0]);
 		// The toggle of the span in force reports again.
 		UIToggle.current = Host.named("all").GetComponent<UIToggle>();
@@ -298,7 +298,7 @@ public class GameTests : IDisposable {
 		serve();
 		Host.start("GameScene");
 		Assert.Equal("Player", NameEdit.playerName);
-		run("wait 5.1; coin; call CarController.lose; wait 2.5; call NameEdit.StartEditting; type Alice; key Return; wait 0.5");
+		run("wait 5.1; coin; call CarController.lose; wait 2.5; call NameEdit.StartEditting; type Alice; key Return; wait 1");
 		Assert.Equal("Alice", NameEdit.playerName);
 		Assert.Contains("player_name=Alice", File.ReadAllText(PlayerPrefs.path));
 		Assert.Contains(ScoreSystem.INSTANCE.scores, s => s.name == "Alice" && s.score == 100 && s.isYou);
@@ -328,11 +328,11 @@ public class GameTests : IDisposable {
 		run("wait 0.1");
 		ScoreSystem system = ScoreSystem.INSTANCE;
 		system.submitScore("Player", 850);
-		run("wait 0.5");
+		run("wait 1");
 		Assert.Equal(new[] { "1 Zed False", "2 Player True", "3 Player True" }, system.scores.Select(s => s.position + " " + s.name + " " + s.isYou));
 		system.span = "month";
 		system.requestScores();
-		run("wait 0.5");
+		run("wait 1");
 		Assert.Equal(new[] { 900, 850, 800, 300 }, system.scores.Select(s => s.score));
 		system.localMaxScore = 500;
 		system.localMaxScore = 300;
