@@ -117,8 +117,7 @@ public static class Host {
 		panel.SetActive(false);
 
 		GameObject view = obj("ScoreView");
-		GUI_ScoreView scores = view.AddComponent<GUI_ScoreView>();
-		scores.scoreSystem = scoreSystem;
+		GUI_ScoreView scores = view.AddComponent<GUI_ScoreView>(); // finds ScoreSystem.INSTANCE itself
 		scores.loadingAnim = widget<UIWidget>("Loading", view);
 		LoadingAnim spinner = scores.loadingAnim.gameObject.AddComponent<LoadingAnim>();
 		spinner.loading_in = widget<UISprite>("In", spinner.gameObject);

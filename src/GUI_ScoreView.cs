@@ -21,7 +21,8 @@ public class GUI_ScoreView : MonoBehaviour {
 		}
 		clearItems();
 
-		loadingAnim.gameObject.SetActive(false);
+		// OnEnable runs first and may have started a request; the spinner stays while it waits.
+		loadingAnim.gameObject.SetActive(_waitingForScores);
 	
 		networkErrorShow = false;
 	}
@@ -30,6 +31,10 @@ public class GUI_ScoreView : MonoBehaviour {
 	/// Opening the view fetches scores and pauses the game.
 	/// </summary>
 	void OnEnable(){
+		// OnEnable runs before Start, so the score system is looked up here too.
+		if (scoreSystem == null){
+			scoreSystem = ScoreSystem.INSTANCE;
+		}
 		getScores();
 		EnviromentController.paused = true;
 	

@@ -262,6 +262,7 @@ public class GameTests : IDisposable {
 	public void leaderboardPausesAndShowsTheSpansRowsWithFlags(){
 		serve();
 		Host.start("GameScene");
+		// The scene leaves the view's scoreSystem unassigned; the first open still fetches.
 		run("wait 0.1; show ScoreView; wait 1");
 		Assert.True(EnviromentController.paused);
 		Assert.Equal(new[] { "1. Zed 900 us", "2. Player 300 unknown green" }, rows());
