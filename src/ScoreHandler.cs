@@ -5,14 +5,14 @@ public class ScoreHandler : MonoBehaviour {
 	public int score = 0;
 
 	// Every score added is multiplied by this; each traffic hit lowers it, never below 0.
-	private float _action = 1.0f;
+	private float _multiplier = 1.0f;
 
 	public void addScore(int points){
-		score += Mathf.RoundToInt(points * _action);
+		score += Mathf.RoundToInt(points * _multiplier);
 	}
 
 	public void addAction(float delta){
-		_action = Mathf.Max(0, _action + delta);
+		_multiplier = Mathf.Max(0, _multiplier + delta);
 	}
 
 	/// <summary>
@@ -20,6 +20,6 @@ public class ScoreHandler : MonoBehaviour {
 	/// </summary>
 	public void OnReset(){
 		score = 0;
-		_action = 1.0f;
+		_multiplier = 1.0f;
 	}
 }
